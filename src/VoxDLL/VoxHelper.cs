@@ -1,0 +1,170 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace VoxDLL
+{
+    public static class VoxHelper
+    {
+        public static bool[,,] ValidateCubes(byte[,,] threeDimensional)
+        {
+            // Padded by one cell on every side, so the border always stays -1, meaning outside.
+            int[,,] result = new int[threeDimensional.GetLength(0) + 2, threeDimensional.GetLength(1) + 2, threeDimensional.GetLength(2) + 2];
+
+            // preparing
+            for (int i = 0, sz = result.GetLength(2); i < sz; i++)
+            {
+                for (int j = 0, szj = result.GetLength(1); j < szj; j++)
+                {
+                    for (int k = 0, szi = result.GetLength(0); k < szi; k++)
+                    {
+                        result[k, j, i] = -1;
+                    }
+                }
+            }
+
+            // set non zero
+            for (int i = 0, sz = threeDimensional.GetLength(2); i < sz; i++)
+            {
+                for (int j = 0, szj = threeDimensional.GetLength(1); j < szj; j++)
+                {
+                    for (int k = 0, szi = threeDimensional.GetLength(0); k < szi; k++)
+                    {
+                        result[k + 1, j + 1, i + 1] = threeDimensional[k, j, i];
+                    }
+                }
+            }
+
+            // flood algorith
+            for (var z = 1; z < result.GetLength(2) - 1; z++)
+                for (var y = 1; y < result.GetLength(2) - 1; y++)
+                    for (var j = 1; j < result.GetLength(1) - 1; j++)
+                        for (var i = 1; i < result.GetLength(0) - 1; i++)
+                            if (result[i, j, y] == 0)
+                                if (result[i + 1, j, y] == -1 ||
+                                    result[i - 1, j, y] == -1 ||
+                                    result[i, j + 1, y] == -1 ||
+                                    result[i, j - 1, y] == -1 ||
+                                    result[i, j, y + 1] == -1 ||
+                                    result[i, j, y - 1] == -1)
+                                    result[i, j, y] = -1;
+
+            var validatedArray = new bool[threeDimensional.GetLength(0), threeDimensional.GetLength(1), threeDimensional.GetLength(2)];
+
+            for (var z = 1; z < result.GetLength(2) - 1; z++)
+                for (var y = 1; y < result.GetLength(1) - 1; y++)
+                    for (var x = 1; x < result.GetLength(0) - 1; x++)
+                        validatedArray[x - 1, y - 1, z - 1] = result[x, y, z] != 0;
+
+            return validatedArray;
+        }
+
+        /// <summary>
+        /// Returns one position per 6-connected group of non-zero voxels. Every visited voxel is
+        /// set to 0, so the input array is always empty afterwards.
+        /// </summary>
+        public static Vector3[] GetStartPositionsOfAreas(byte[,,] threeDimensional)
+        {
+            var sizeX = threeDimensional.GetLength(0);
+            var sizeY = threeDimensional.GetLength(1);
+            var sizeZ = threeDimensional.GetLength(2);
+
+            var listPoints = new List<Vector3>();
+
+            Vector3 centerPoint;
+
+            while (GetNearCenterPos(threeDimensional, out centerPoint))
+            {
+                listPoints.Add(centerPoint);
+
+                var nearPoints = new List<Vector3>();
+
+                nearPoints.Add(centerPoint);
+
+                while (nearPoints.Count > 0)
+                {
+                    var x = (int)nearPoints[0].x;
+                    var y = (int)nearPoints[0].y;
+                    var z = (int)nearPoints[0].z;
+
+                    nearPoints.RemoveAt(0);
+
+                    threeDimensional[x, y, z] = 0;
+
+                    if (x - 1 >= 0 && threeDimensional[x - 1, y, z] > 0)
+                    {
+                        nearPoints.Add(new Vector3(x - 1, y, z));
+                        // The cell is cleared when it is queued, so it never enters the queue
+                        // twice.
+                        threeDimensional[x - 1, y, z] = 0;
+                    }
+
+                    if (x + 1 < sizeX && threeDimensional[x + 1, y, z] > 0)
+                    {
+                        nearPoints.Add(new Vector3(x + 1, y, z));
+                        threeDimensional[x + 1, y, z] = 0;
+                    }
+
+                    if (y - 1 >= 0 && threeDimensional[x, y - 1, z] > 0)
+                    {
+                        nearPoints.Add(new Vector3(x, y - 1, z));
+                        threeDimensional[x, y - 1, z] = 0;
+                    }
+
+                    if (y + 1 < sizeY && threeDimensional[x, y + 1, z] > 0)
+                    {
+                        nearPoints.Add(new Vector3(x , y + 1, z));
+                        threeDimensional[x, y + 1, z] = 0;
+                    }
+
+                    if (z - 1 >= 0 && threeDimensional[x, y, z - 1] > 0)
+                    {
+                        nearPoints.Add(new Vector3(x , y, z - 1));
+                        threeDimensional[x, y, z - 1] = 0;
+                    }
+
+                    if (z + 1 < sizeZ && threeDimensional[x, y, z + 1] > 0)
+                    {
+                        nearPoints.Add(new Vector3(x, y, z + 1));
+                        threeDimensional[x, y, z + 1] = 0;
+                    }
+                }
+            }
+
+            return listPoints.ToArray();
+        }
+
+        /// <summary>
+        /// Searches cubes of growing half-width i around the grid centre. i goes only up to half of
+        /// the X size, so a voxel lying further from the centre is never found and its area gets no
+        /// start point.
+        /// </summary>
+        public static bool GetNearCenterPos(byte[,,] threeDimensional, out Vector3 centerPoint)
+        {
+            int sizeX = threeDimensional.GetLength(0) / 2;
+            int sizeY = threeDimensional.GetLength(1) / 2;
+            int sizeZ = threeDimensional.GetLength(2) / 2;
+
+            var isFind = false;
+
+            centerPoint = Vector3.zero;
+
+            for (int i = 0; !isFind && i < sizeX; i++)
+                for (int j = -i; !isFind && j <= i; j++)
+                    for (int jy = -i; !isFind && jy <= i; jy++)
+                        for (int jz = -i; !isFind && jz <= i; jz++)
+                        {
+                            if (threeDimensional[sizeX + j, sizeY + jy, sizeZ + jz] > 0)
+                            {
+                                centerPoint.x = sizeX + j;
+                                centerPoint.y = sizeY + jy;
+                                centerPoint.z = sizeZ + jz;
+
+                                isFind = true;
+                                break;
+                            }
+                        }
+
+            return isFind;
+        }
+    }
+}
