@@ -134,9 +134,8 @@ namespace VoxDLL
         }
 
         /// <summary>
-        /// Searches cubes of growing half-width i around the grid centre. i goes only up to half of
-        /// the X size, so a voxel lying further from the centre is never found and its area gets no
-        /// start point.
+        /// Searches cubes of growing half-width i around the grid centre until they cover the whole
+        /// grid on all three axes; positions outside the grid are passed over.
         /// </summary>
         public static bool GetNearCenterPos(byte[,,] threeDimensional, out Vector3 centerPoint)
         {
@@ -148,11 +147,17 @@ namespace VoxDLL
 
             centerPoint = Vector3.zero;
 
-            for (int i = 0; !isFind && i < sizeX; i++)
+            for (int i = 0; !isFind && i <= Mathf.Max(sizeX, Mathf.Max(sizeY, sizeZ)); i++)
                 for (int j = -i; !isFind && j <= i; j++)
                     for (int jy = -i; !isFind && jy <= i; jy++)
                         for (int jz = -i; !isFind && jz <= i; jz++)
                         {
+                            if (sizeX + j < 0 || sizeY + jy < 0 || sizeZ + jz < 0 ||
+                                sizeX + j >= threeDimensional.GetLength(0) ||
+                                sizeY + jy >= threeDimensional.GetLength(1) ||
+                                sizeZ + jz >= threeDimensional.GetLength(2))
+                                continue;
+
                             if (threeDimensional[sizeX + j, sizeY + jy, sizeZ + jz] > 0)
                             {
                                 centerPoint.x = sizeX + j;
