@@ -152,7 +152,7 @@ namespace VoxDLL
                 uv[m_uvIndexes[3]] = pos + sizeJ;
                 foreach (var item in m_uvIndexes)
                 {
-                    colors[item] = isHighlighted ? m_color : m_highlightedColor;
+                    colors[item] = isHighlighted ? m_highlightedColor : m_color;
                 }
             }
         }
