@@ -89,14 +89,18 @@ public class CubeTests
     }
 
     [Fact]
-    public void NeighborDarkensItsFaceOnlyWhileHighlighted()
+    public void NeighborDrawsItsOwnFaceAndDarkensItOnlyWhileHighlighted()
     {
-        var mesh = Centre.MeshFilter.mesh;
+        var mesh = Centre.SaveMeshFilter.mesh;
         var neighbor = new Neighbor(Right, NeighborDirections.Right, Centre.Color);
         int[] face = { 23, 20, 22, 21 };
 
-        neighbor.UpdateRenderForMesh(mesh, Right.ColorIndex, isHighlighted: true);
+        // The first call draws the marker, and the other faces keep their colours.
+        neighbor.UpdateRenderForMesh(mesh, Right.ColorIndex);
         Assert.Equal(YellowCell, mesh.uv[20]);
+        Assert.Equal(Centre.Color, mesh.colors[16]);
+
+        neighbor.UpdateRenderForMesh(mesh, Right.ColorIndex, isHighlighted: true);
         Assert.All(face, i => Assert.Equal((0.8f, 0.8f, 0f), (mesh.colors[i].r, mesh.colors[i].g, mesh.colors[i].b)));
 
         neighbor.UpdateRenderForMesh(mesh, Right.ColorIndex, isHighlighted: false);
@@ -105,6 +109,10 @@ public class CubeTests
         neighbor.UpdateRenderForMesh(mesh, Right.ColorIndex, isNumbers: false, isForce: true);
         Assert.All(face, i => Assert.Equal(BaseUv, mesh.uv[i]));
         Assert.All(face, i => Assert.Equal(Centre.Color, mesh.colors[i]));
+
+        // Numbers shown again after being hidden come back.
+        neighbor.UpdateRenderForMesh(mesh, Right.ColorIndex);
+        Assert.Equal(YellowCell, mesh.uv[20]);
     }
 
     [Fact]

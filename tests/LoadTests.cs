@@ -40,6 +40,16 @@ public class LoadTests
 
         Assert.Equal(2, MVImporter.LoadVOXFromData(bytes, true, false).voxelChunk.voxels[1, 1, 1]);
         Assert.Equal(0, MVImporter.LoadVOXFromData(bytes, false, false).voxelChunk.voxels[1, 1, 1]);
+
+        // A cup open at the top, deeper than the grid is wide, is not enclosed.
+        var cup = new List<byte>();
+        for (byte x = 0; x < 3; x++)
+            for (byte y = 0; y < 3; y++)
+                for (byte z = 0; z < 6; z++)
+                    if (x != 1 || y != 1 || z == 0)
+                        cup.AddRange(new byte[] { x, y, z, 1 });
+
+        Assert.Equal(0, MVImporter.LoadVOXFromData(VoxFile.Build(3, 3, 6, cup.ToArray()), true, false).voxelChunk.voxels[1, 1, 1]);
     }
 
     [Fact]

@@ -9,7 +9,7 @@ namespace VoxDLL
     public class Neighbor
     {
         #region --Language
-        bool m_isHighlited;
+        bool? m_isHighlited;
         #endregion
 
 
@@ -26,7 +26,8 @@ namespace VoxDLL
             // base look.
             if (!m_isInited && !isForce) return;
 
-            var colors = new Color[mesh.vertices.Length];
+            // The other faces of the mesh keep the colours they already have.
+            var colors = mesh.colors.Length == mesh.vertices.Length ? mesh.colors : new Color[mesh.vertices.Length];
             var uv = mesh.uv;
             // Hidden numbers, or no neighbour: all four corners share one UV point inside the
             // first atlas cell, so the face shows a flat base colour.
@@ -40,11 +41,13 @@ namespace VoxDLL
 
                 mesh.uv = uv;
                 mesh.colors = colors;
+                m_isHighlited = null;
                 return;
             }
 
             var newIsHighlited = isHighlighted && m_neighborCube.ColorIndex == currentColorIndex;
-            // The mesh is only rewritten when the highlight state changes.
+            // The mesh is written on the first call, after a reset, and then only when the highlight
+            // state changes.
             if (newIsHighlited != m_isHighlited)
             {
                 SetUvs(uv, colors, newIsHighlited);

@@ -34,8 +34,11 @@ namespace VoxDLL
                 }
             }
 
-            // flood algorith
-            for (var z = 1; z < result.GetLength(2) - 1; z++)
+            // flood algorith: passes repeat until one marks no more cells as outside, as each pass
+            // moves only one cell toward -x, -y and -z
+            for (var isChanged = true; isChanged; )
+            {
+                isChanged = false;
                 for (var y = 1; y < result.GetLength(2) - 1; y++)
                     for (var j = 1; j < result.GetLength(1) - 1; j++)
                         for (var i = 1; i < result.GetLength(0) - 1; i++)
@@ -46,7 +49,11 @@ namespace VoxDLL
                                     result[i, j - 1, y] == -1 ||
                                     result[i, j, y + 1] == -1 ||
                                     result[i, j, y - 1] == -1)
+                                {
                                     result[i, j, y] = -1;
+                                    isChanged = true;
+                                }
+            }
 
             var validatedArray = new bool[threeDimensional.GetLength(0), threeDimensional.GetLength(1), threeDimensional.GetLength(2)];
 
