@@ -27,7 +27,8 @@ namespace VoxDLL
             if (!m_isInited && !isForce) return;
 
             // The other faces of the mesh keep the colours they already have.
-            var colors = mesh.colors.Length == mesh.vertices.Length ? mesh.colors : new Color[mesh.vertices.Length];
+            var colors = mesh.colors;
+            if (colors.Length != mesh.vertices.Length) colors = new Color[mesh.vertices.Length];
             var uv = mesh.uv;
             // Hidden numbers, or no neighbour: all four corners share one UV point inside the
             // first atlas cell, so the face shows a flat base colour.
