@@ -118,11 +118,3 @@ namespace UnityEngine
         }
     }
 }
-
-namespace UnityEngine.Assertions
-{
-    // Only here so that the namespace exists for the using in MVMainChunk.cs.
-    public static class Assert
-    {
-    }
-}
