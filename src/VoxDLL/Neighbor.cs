@@ -131,29 +131,29 @@ namespace VoxDLL
         }
         void SetUvs(Vector2[] uv, Color[] colors, bool isHighlighted)
         {
-            const int i = 5;
-            const int j = 5;
+            const int textureRows = 5;
+            const int textureColumns = 5;
 
-            int max = Mathf.Max(i, j);
+            int max = Mathf.Max(textureRows, textureColumns);
 
-            var delta_0 = 1f / i;
-            var delta_1 = 1f / j;
+            var sizeUV = 1f / textureRows;
+            var theOthersSizeUV = 1f / textureColumns;
 
-            var sizeI = new Vector2(delta_0, 0.0f);
-            var sizeJ = new Vector2(0.0f, delta_1);
-            var sizeIJ = new Vector2(delta_0, delta_1);
+            var baseMarkerOffset = new Vector2(sizeUV, 0.0f);
+            var theOtherBaseMarkerOffset = new Vector2(0.0f, theOthersSizeUV);
+            var squareMarkerOffset = new Vector2(sizeUV, theOthersSizeUV);
 
             // The +1 keeps numbers out of cell 0, which the base UV uses. ColorIndex 6 gives 7, so
             // x = 7/5 * 0.2 = 0.2 and y = 7%5 * 0.2 = 0.4. Indices above 23 fall outside the 5x5
             // grid.
-            int current = m_neighborCube.ColorIndex + 1;
+            int colorIndex = m_neighborCube.ColorIndex + 1;
 
             {
-                var pos = new Vector2((float)(current / max) * delta_0, (current % max) * delta_1);
-                uv[m_uvIndexes[0]] = pos + sizeI;
-                uv[m_uvIndexes[1]] = pos;
-                uv[m_uvIndexes[2]] = pos + sizeIJ;
-                uv[m_uvIndexes[3]] = pos + sizeJ;
+                var baseMarkerPosition = new Vector2(colorIndex / max * sizeUV, colorIndex % max * theOthersSizeUV);
+                uv[m_uvIndexes[0]] = baseMarkerPosition + baseMarkerOffset;
+                uv[m_uvIndexes[1]] = baseMarkerPosition;
+                uv[m_uvIndexes[2]] = baseMarkerPosition + squareMarkerOffset;
+                uv[m_uvIndexes[3]] = baseMarkerPosition + theOtherBaseMarkerOffset;
                 foreach (var item in m_uvIndexes)
                 {
                     colors[item] = isHighlighted ? m_highlightedColor : m_color;
