@@ -38,7 +38,7 @@ public class VoxCubeContainer : MonoBehaviour
     public void SetPalette(Color[] palette)
     {
         // Убираем дубликаты
-        Palette = palette.ToList().ToList().Distinct().ToList();
+        Palette = palette.Distinct().ToList();
         // Удаляем белый
         Palette.Remove(Color.white);
         // Удаляем светло-серый
