@@ -71,26 +71,24 @@ namespace VoxDLL
             VoxCubeContainer container, 
             GameObject cubePrefab)
         {
-            Vector3 offset = Vector3.zero;
-
-            for (int i = 0; i < mainChunk.sizeY; i++)
+            for (int y = 0; y < mainChunk.sizeY; y++)
             {
-                for (int j = 0; j < mainChunk.sizeZ; j++)
+                for (int z = 0; z < mainChunk.sizeZ; z++)
                 {
-                    for (int k = 0; k < mainChunk.sizeX; k++)
+                    for (int x = 0; x < mainChunk.sizeX; x++)
                     {
                         // Voxel values count from 1 into the palette, and 0 means empty.
-                        if (mainChunk.voxelChunk.voxels[k, i, j] != 0)
+                        if (mainChunk.voxelChunk.voxels[x, y, z] != 0)
                         {
-                            Vector3 sPos = new Vector3(k, i, j);
+                            Vector3 sPos = new Vector3(x, y, z);
 
-                            var cubeItem = UnityEngine.Object.Instantiate(cubePrefab, offset + sPos, Quaternion.identity, container.transform).AddComponent<VoxCubeItem>(); 
+                            var cubeItem = UnityEngine.Object.Instantiate(cubePrefab, sPos, Quaternion.identity, container.transform).AddComponent<VoxCubeItem>(); 
                             // container ptr
                             cubeItem.CubeContainerPtr = container;
                             // init
-                            cubeItem.Initialize(mainChunk.palatte[mainChunk.voxelChunk.voxels[k, i, j] - 1], new Vector3(k, i, j));
+                            cubeItem.Initialize(mainChunk.palatte[mainChunk.voxelChunk.voxels[x, y, z] - 1], sPos);
                             container.CubesAll.Add(cubeItem);
-                            container.CubesMatrix[k, i, j] = cubeItem;
+                            container.CubesMatrix[x, y, z] = cubeItem;
                         }
                     }
                 }
