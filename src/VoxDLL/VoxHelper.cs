@@ -11,46 +11,46 @@ namespace VoxDLL
             int[,,] result = new int[threeDimensional.GetLength(0) + 2, threeDimensional.GetLength(1) + 2, threeDimensional.GetLength(2) + 2];
 
             // preparing
-            for (int i = 0, sz = result.GetLength(2); i < sz; i++)
+            for (int z = 0, sizeZ = result.GetLength(2); z < sizeZ; z++)
             {
-                for (int j = 0, szj = result.GetLength(1); j < szj; j++)
+                for (int y = 0, sizeY = result.GetLength(1); y < sizeY; y++)
                 {
-                    for (int k = 0, szi = result.GetLength(0); k < szi; k++)
+                    for (int x = 0, sizeX = result.GetLength(0); x < sizeX; x++)
                     {
-                        result[k, j, i] = -1;
+                        result[x, y, z] = -1;
                     }
                 }
             }
 
             // set non zero
-            for (int i = 0, sz = threeDimensional.GetLength(2); i < sz; i++)
+            for (int z = 0, sizeZ = threeDimensional.GetLength(2); z < sizeZ; z++)
             {
-                for (int j = 0, szj = threeDimensional.GetLength(1); j < szj; j++)
+                for (int y = 0, sizeY = threeDimensional.GetLength(1); y < sizeY; y++)
                 {
-                    for (int k = 0, szi = threeDimensional.GetLength(0); k < szi; k++)
+                    for (int x = 0, sizeX = threeDimensional.GetLength(0); x < sizeX; x++)
                     {
-                        result[k + 1, j + 1, i + 1] = threeDimensional[k, j, i];
+                        result[x + 1, y + 1, z + 1] = threeDimensional[x, y, z];
                     }
                 }
             }
 
-            // flood algorith: passes repeat until one marks no more cells as outside, as each pass
+            // flood algorithm: passes repeat until one marks no more cells as outside, as each pass
             // moves only one cell toward -x, -y and -z
             for (var isChanged = true; isChanged; )
             {
                 isChanged = false;
-                for (var y = 1; y < result.GetLength(2) - 1; y++)
-                    for (var j = 1; j < result.GetLength(1) - 1; j++)
-                        for (var i = 1; i < result.GetLength(0) - 1; i++)
-                            if (result[i, j, y] == 0)
-                                if (result[i + 1, j, y] == -1 ||
-                                    result[i - 1, j, y] == -1 ||
-                                    result[i, j + 1, y] == -1 ||
-                                    result[i, j - 1, y] == -1 ||
-                                    result[i, j, y + 1] == -1 ||
-                                    result[i, j, y - 1] == -1)
+                for (var z = 1; z < result.GetLength(2) - 1; z++)
+                    for (var y = 1; y < result.GetLength(1) - 1; y++)
+                        for (var x = 1; x < result.GetLength(0) - 1; x++)
+                            if (result[x, y, z] == 0)
+                                if (result[x + 1, y, z] == -1 ||
+                                    result[x - 1, y, z] == -1 ||
+                                    result[x, y + 1, z] == -1 ||
+                                    result[x, y - 1, z] == -1 ||
+                                    result[x, y, z + 1] == -1 ||
+                                    result[x, y, z - 1] == -1)
                                 {
-                                    result[i, j, y] = -1;
+                                    result[x, y, z] = -1;
                                     isChanged = true;
                                 }
             }
@@ -146,30 +146,30 @@ namespace VoxDLL
         /// </summary>
         public static bool GetNearCenterPos(byte[,,] threeDimensional, out Vector3 centerPoint)
         {
-            int sizeX = threeDimensional.GetLength(0) / 2;
-            int sizeY = threeDimensional.GetLength(1) / 2;
-            int sizeZ = threeDimensional.GetLength(2) / 2;
+            int centerX = threeDimensional.GetLength(0) / 2;
+            int centerY = threeDimensional.GetLength(1) / 2;
+            int centerZ = threeDimensional.GetLength(2) / 2;
 
             var isFind = false;
 
             centerPoint = Vector3.zero;
 
-            for (int i = 0; !isFind && i <= Mathf.Max(sizeX, Mathf.Max(sizeY, sizeZ)); i++)
-                for (int j = -i; !isFind && j <= i; j++)
+            for (int i = 0; !isFind && i <= Mathf.Max(centerX, Mathf.Max(centerY, centerZ)); i++)
+                for (int jx = -i; !isFind && jx <= i; jx++)
                     for (int jy = -i; !isFind && jy <= i; jy++)
                         for (int jz = -i; !isFind && jz <= i; jz++)
                         {
-                            if (sizeX + j < 0 || sizeY + jy < 0 || sizeZ + jz < 0 ||
-                                sizeX + j >= threeDimensional.GetLength(0) ||
-                                sizeY + jy >= threeDimensional.GetLength(1) ||
-                                sizeZ + jz >= threeDimensional.GetLength(2))
+                            if (centerX + jx < 0 || centerY + jy < 0 || centerZ + jz < 0 ||
+                                centerX + jx >= threeDimensional.GetLength(0) ||
+                                centerY + jy >= threeDimensional.GetLength(1) ||
+                                centerZ + jz >= threeDimensional.GetLength(2))
                                 continue;
 
-                            if (threeDimensional[sizeX + j, sizeY + jy, sizeZ + jz] > 0)
+                            if (threeDimensional[centerX + jx, centerY + jy, centerZ + jz] > 0)
                             {
-                                centerPoint.x = sizeX + j;
-                                centerPoint.y = sizeY + jy;
-                                centerPoint.z = sizeZ + jz;
+                                centerPoint.x = centerX + jx;
+                                centerPoint.y = centerY + jy;
+                                centerPoint.z = centerZ + jz;
 
                                 isFind = true;
                                 break;
